@@ -116,8 +116,8 @@ namespace MqttMonitor.Tests
 				Assert.Equal(new[] { "Disconnected" }, Column(m, "listSubscribe", 3));
 			}
 			using (var w = new Workspace())
-			using (var b = new Broker("cafile ca.crt\ncertfile server.crt\nkeyfile server.key\nrequire_certificate true\n", false)) {
-				var sh = b.Run("bash", "-c \"" + string.Join(" && ", new[] {
+			using (var b = new Broker("allow_anonymous true\ncafile ca.crt\ncertfile server.crt\nkeyfile server.key\nrequire_certificate true\n", false)) {
+				var sh = b.Run("bash", "-c \"exec 2>/dev/null; " + string.Join(" && ", new[] {
 					"for c in ca other; do openssl req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=$c -keyout $c.key -out $c.crt; done",
 					"for c in server client; do openssl req -newkey rsa:2048 -nodes -subj /CN=localhost -keyout $c.key -out $c.csr",
 					"openssl x509 -req -in $c.csr -CA ca.crt -CAkey ca.key -CAcreateserial -days 2 -extfile /dev/stdin -out $c.crt <<< subjectAltName=DNS:localhost; done",

@@ -168,7 +168,7 @@ namespace MqttMonitor.Tests
 			Port = ((IPEndPoint)l.LocalEndpoint).Port;
 			l.Stop();
 			Directory.CreateDirectory(Dir);
-			File.WriteAllText(Path.Combine(Dir, "m.conf"), "listener " + Port + " 127.0.0.1\nuser root\n" + conf);
+			File.WriteAllText(Path.Combine(Dir, "m.conf"), "listener " + Port + " 127.0.0.1\nuser root\nlog_dest none\n" + conf);
 			if (start) {
 				Start();
 			}
