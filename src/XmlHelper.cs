@@ -30,7 +30,9 @@ namespace MqttMonitor
 		public static void SaveText(XmlDocument doc, XmlNode parent, String name, String value)
 		{
 			XmlElement child = doc.CreateElement(name);
-			child.InnerText = value ?? "";
+			if (!String.IsNullOrEmpty(value)) {
+				child.InnerText = value;
+			}
 			parent.AppendChild(child);
 		}
 

@@ -57,13 +57,42 @@ namespace MqttMonitor.Tests
 		}
 
 		[Fact]
+		public void IdleConnectionStaysUpPastTheKeepAlive()
+		{
+			using (new Workspace())
+			using (var b = new Broker()) {
+				Ports(Entry("publishers", "127.0.0.1", b.Port, "p/idle"));
+				var m = Start();
+				Connect(m);
+				System.Threading.Thread.Sleep(25000);
+				var sub = b.Sub("p/idle");
+				Do(() => Get<TextBox>(m, "sendMessage").Text = "still here");
+				Click(m, "pubSendButton");
+				Assert.Equal("still here", Broker.Output(sub));
+			}
+		}
+
+		[Fact]
+		public void MessageHistoryDropsTheOldestTextPast30000Chars()
+		{
+			var port = new MqttPort();
+			port.Message = new string('a', 10005) + "\r\n" + new string('b', 20000);
+			port.SetMessage("new", false);
+			Assert.Equal("\r\n" + new string('b', 20000) + "new\r\n", port.Message);
+			port.Message = new string('c', 30001);
+			port.SetMessage("new", false);
+			Assert.Equal(new string('c', 20001) + "new\r\n", port.Message);
+			Assert.Equal("new", port.LastMessage);
+		}
+
+		[Fact]
 		public void ReceivedMessagesAreShownAndSavedAsTheEntrySays()
 		{
 			using (var w = new Workspace())
 			using (var b = new Broker()) {
 				File.WriteAllText("new.txt", "old\r\n");
 				File.WriteAllText("append.txt", "old\r\n");
-				Ports(Entry("subscribers", "127.0.0.1", b.Port, "s/new", "<qos>1</qos><save_filename>new.txt</save_filename><add_timestamp>True</add_timestamp>"),
+				Ports(Entry("subscribers", "127.0.0.1", b.Port, "s/new", "<qos>2</qos><save_filename>new.txt</save_filename><add_timestamp>True</add_timestamp>"),
 					Entry("subscribers", "127.0.0.1", b.Port, "s/append", "<save_filename>append.txt</save_filename><append_mode>True</append_mode>"));
 				var m = Start();
 				Connect(m);
@@ -84,7 +113,7 @@ namespace MqttMonitor.Tests
 		{
 			using (var w = new Workspace())
 			using (var b = new Broker()) {
-				Ports(Entry("publishers", "127.0.0.1", b.Port, "p/drop"));
+				Ports(Entry("publishers", "127.0.0.1", b.Port, "p/drop", "<qos>1</qos>"));
 				var m = Start();
 				Connect(m);
 				string file = Path.Combine(w.Dir, "drop.txt");

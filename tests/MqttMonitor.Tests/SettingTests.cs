@@ -45,6 +45,7 @@ namespace MqttMonitor.Tests
 				Assert.Equal(string.Format(Res.IDS_MSG_TRIAL_DAYS, 30), TrialText());
 				Assert.Contains(DateTime.Today.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture), File.ReadAllText("mqttmonitor.xml"));
 				Assert.Equal(string.Format(Res.IDS_MSG_TRIAL_DAYS, 30), TrialText());
+				Assert.Equal(1, Main.AppConfig.RegstMode);
 
 				TrialStartedDaysAgo(10);
 				File.Delete("mqttmonitor.xml");

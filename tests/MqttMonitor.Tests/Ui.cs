@@ -202,7 +202,7 @@ namespace MqttMonitor.Tests
 
 		public void Pub(string topic, string msg)
 		{
-			Run("mosquitto_pub", "-h 127.0.0.1 -p " + Port + " -t " + topic + " -q 1 -m \"" + msg + "\"").WaitForExit();
+			Run("mosquitto_pub", "-h 127.0.0.1 -p " + Port + " -t " + topic + " -q 2 -m \"" + msg + "\"").WaitForExit();
 		}
 
 		public void Dispose()

@@ -31,11 +31,12 @@ namespace MqttMonitor.Tests
 		{
 			using (new Workspace()) {
 				Ports(Entry("publishers", "a.example", 1883, "t/1"), Entry("publishers", "b.example", 8883, "t/2"),
+					"<publishers><broker>d.example</broker><port>abc</port><topic>t/3</topic></publishers>",
 					Entry("subscribers", "c.example", 1884, "s/1", "<save_filename>out.txt</save_filename>"));
 				var m = Start();
-				Assert.Equal(new[] { "a.example", "b.example" }, Column(m, "listPublish", 0));
-				Assert.Equal(new[] { "1883", "8883" }, Column(m, "listPublish", 1));
-				Assert.Equal(new[] { "Disconnected", "Disconnected" }, Column(m, "listPublish", 3));
+				Assert.Equal(new[] { "a.example", "b.example", "d.example" }, Column(m, "listPublish", 0));
+				Assert.Equal(new[] { "1883", "8883", "1883" }, Column(m, "listPublish", 1));
+				Assert.Equal(new[] { "Disconnected", "Disconnected", "Disconnected" }, Column(m, "listPublish", 3));
 				Assert.Equal(new[] { "c.example" }, Column(m, "listSubscribe", 0));
 				Do(() => {
 					Get<MqttPortFile>(m, "MqttPorts").Publishers[1].Message = "earlier\r\n";
