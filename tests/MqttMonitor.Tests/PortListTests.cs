@@ -10,12 +10,6 @@ namespace MqttMonitor.Tests
 {
 	public class PortListTests
 	{
-		static Form Open(Main m, string menu)
-		{
-			Post(() => Get<ToolStripMenuItem>(m, menu).PerformClick());
-			return WaitForm("PortListDialog");
-		}
-
 		static void Fill(Form d, string broker, string port, string topic)
 		{
 			Do(() => {
@@ -43,7 +37,7 @@ namespace MqttMonitor.Tests
 		{
 			using (new Workspace()) {
 				var m = Start();
-				var d = Open(m, "menuAddPublish");
+				var d = Open(m, "menuAddPublish", "PortListDialog");
 				Fill(d, "a.example", "1883", "t/a");
 				Press(d, "addButton");
 				Fill(d, "b.example", "1884", "t/b");
@@ -69,7 +63,7 @@ namespace MqttMonitor.Tests
 		{
 			using (new Workspace()) {
 				var m = Start();
-				var d = Open(m, "menuAddSubscribe");
+				var d = Open(m, "menuAddSubscribe", "PortListDialog");
 				Fill(d, "c.example", "1883", "s/c");
 				Do(() => {
 					Get<TextBox>(d, "textSaveFile").Text = "c.txt";
@@ -95,7 +89,7 @@ namespace MqttMonitor.Tests
 				Ports(Entry("publishers", "a.example", 1883, "t/a"));
 				string before = File.ReadAllText("mqttports.ini");
 				var m = Start();
-				var d = Open(m, "menuAddPublish");
+				var d = Open(m, "menuAddPublish", "PortListDialog");
 				Select(d, 0);
 				Press(d, "deleteButton");
 				Fill(d, "b.example", "1883", "t/b");
@@ -111,7 +105,7 @@ namespace MqttMonitor.Tests
 		public void EntriesWithoutBrokerOrTopicOrANumericPortAreRefused()
 		{
 			using (new Workspace()) {
-				var d = Open(Start(), "menuAddSubscribe");
+				var d = Open(Start(), "menuAddSubscribe", "PortListDialog");
 				foreach (var bad in new[] { new[] { "", "1883", "t", Res.IDS_MSG_ERR_BROKER }, new[] { "a", "x1", "t", Res.IDS_MSG_ERR_PORT }, new[] { "a", "1883", "", Res.IDS_MSG_ERR_TOPIC } }) {
 					Fill(d, bad[0], bad[1], bad[2]);
 					Click(d, "addButton");

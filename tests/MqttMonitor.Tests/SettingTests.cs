@@ -32,12 +32,6 @@ namespace MqttMonitor.Tests
 			}
 		}
 
-		static Form Open(Main m, string menu, string dialog)
-		{
-			Post(() => Get<ToolStripMenuItem>(m, menu).PerformClick());
-			return WaitForm(dialog);
-		}
-
 		[Fact]
 		public void TrialStartsAtTheFirstCloseSurvivesTheFileAndEnds()
 		{

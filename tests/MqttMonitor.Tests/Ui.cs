@@ -84,6 +84,13 @@ namespace MqttMonitor.Tests
 			return form;
 		}
 
+		/// <summary>Opens a dialog from the main window's menu.</summary>
+		public static Form Open(Main main, string menu, string dialog)
+		{
+			Post(() => Get<ToolStripMenuItem>(main, menu).PerformClick());
+			return WaitForm(dialog);
+		}
+
 		/// <summary>Clicks a form's button without waiting, as it may open a modal window.</summary>
 		public static void Click(object form, string button)
 		{
