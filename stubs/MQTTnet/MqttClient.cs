@@ -35,7 +35,7 @@ namespace MQTTnet.Client
         IMqttClient UseConnectedHandler(Action<MqttClientConnectedEventArgs> handler);
         // Raised once for each connection that ConnectAsync made, when it ends for any reason.
         IMqttClient UseDisconnectedHandler(Action<MqttClientDisconnectedEventArgs> handler);
-        // Raised on the client's reading thread for each PUBLISH from the broker.
+        // Raised for each PUBLISH from the broker, one at a time in arrival order, on a pool thread.
         IMqttClient UseApplicationMessageReceivedHandler(Action<MqttApplicationMessageReceivedEventArgs> handler);
     }
 
@@ -55,7 +55,7 @@ namespace MQTTnet.Client
             public int Closed;
             // Waiting calls by (packet type << 16 | packet identifier) of the answer they wait for.
             public readonly Dictionary<int, TaskCompletionSource<bool>> Pending = new Dictionary<int, TaskCompletionSource<bool>>();
-            // Identifiers of QoS 2 messages received and not yet released (read thread only).
+            // Identifiers of QoS 2 messages received and not yet released (read loop only).
             public readonly HashSet<int> Qos2In = new HashSet<int>();
         }
 

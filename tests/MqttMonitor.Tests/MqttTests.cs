@@ -45,7 +45,7 @@ namespace MqttMonitor.Tests
 				var m = Start();
 				Connect(m);
 				var sub = b.Run("mosquitto_sub", "-h 127.0.0.1 -p " + b.Port + " -t p/out -q 2 -C 1 -W 10 -F %q:%p");
-				System.Threading.Thread.Sleep(500);
+				System.Threading.Thread.Sleep(1000);
 				Do(() => Get<TextBox>(m, "sendMessage").Text = "");
 				Click(m, "pubSendButton");
 				Do(() => Get<TextBox>(m, "sendMessage").Text = "hello");
@@ -96,7 +96,7 @@ namespace MqttMonitor.Tests
 					Entry("subscribers", "127.0.0.1", b.Port, "s/append", "<save_filename>append.txt</save_filename><append_mode>True</append_mode>"));
 				var m = Start();
 				Connect(m);
-				System.Threading.Thread.Sleep(500);
+				System.Threading.Thread.Sleep(1000);
 				b.Pub("s/new", "first");
 				b.Pub("s/append", "second");
 				Assert.True(WaitUntil(() => Column(m, "listSubscribe", 4).SequenceEqual(new[] { "first", "second" })));

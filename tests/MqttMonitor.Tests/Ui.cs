@@ -196,7 +196,7 @@ namespace MqttMonitor.Tests
 		public Process Sub(string topic)
 		{
 			var p = Run("mosquitto_sub", "-h 127.0.0.1 -p " + Port + " -t " + topic + " -C 1 -W 10");
-			Thread.Sleep(500);
+			Thread.Sleep(1000);
 			return p;
 		}
 
