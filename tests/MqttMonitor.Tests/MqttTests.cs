@@ -11,12 +11,6 @@ namespace MqttMonitor.Tests
 {
 	public class MqttTests
 	{
-		static void Connect(Main m)
-		{
-			Click(m, "connectButton");
-			Assert.True(WaitUntil(() => Column(m, "listPublish", 3).Concat(Column(m, "listSubscribe", 3)).All(s => s == "Connected")));
-		}
-
 		[Fact]
 		public void ConnectAndDisconnectEveryEntryAndConnectAgain()
 		{

@@ -131,6 +131,13 @@ namespace MqttMonitor.Tests
 			return Do(() => Get<ListView>(main, list).Items.Cast<ListViewItem>().Select(i => i.SubItems[col].Text).ToArray());
 		}
 
+		/// <summary>Clicks Connect and waits until every entry of both lists is connected.</summary>
+		public static void Connect(Main main)
+		{
+			Click(main, "connectButton");
+			Check(WaitUntil(() => Column(main, "listPublish", 3).Concat(Column(main, "listSubscribe", 3)).All(s => s == "Connected")), "not connected");
+		}
+
 		public static void Check(bool ok, string what)
 		{
 			if (!ok) {

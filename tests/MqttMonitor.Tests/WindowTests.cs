@@ -112,8 +112,7 @@ namespace MqttMonitor.Tests
 			using (var b = new Broker()) {
 				Ports(Entry("publishers", "127.0.0.1", b.Port, "p"), Entry("subscribers", "127.0.0.1", b.Port, "s"));
 				var m = Start();
-				Click(m, "connectButton");
-				Assert.True(WaitUntil(() => Column(m, "listPublish", 3)[0] == "Connected" && Column(m, "listSubscribe", 3)[0] == "Connected"));
+				Connect(m);
 				var clients = Get<System.Collections.Generic.List<MqttClientPort>>(Get<MqttPublish>(m, "Publishers"), "ClientList")
 					.Concat(Get<System.Collections.Generic.List<MqttClientPort>>(Get<MqttSubscribe>(m, "Subscribers"), "ClientList")).ToList();
 				Do(() => Get<ToolStripMenuItem>(m, "menuAppExit").PerformClick());
