@@ -124,9 +124,12 @@ namespace MqttMonitor
                                     break;
                                 case MqttMsg.MQTTREQ.PUBLISH:
                                     doPublish(msg.Topic, msg.QoS, msg.Message);
-                                    // A publish request is always followed by a fresh connect
-                                    // attempt.
-                                    doConnect();
+                                    // A publish request is followed by a fresh connect attempt
+                                    // when the client is not connected.
+                                    if (!IsConnect)
+                                    {
+                                        doConnect();
+                                    }
                                     break;
                                 // Stopping the loop ends the worker. Items queued after TERMINATE
                                 // are never processed.
@@ -403,23 +406,30 @@ namespace MqttMonitor
             }
         }
         /// <summary>
-        /// This has no try/catch. An exception from publishing escapes the async void method and
-        /// skips the log call.
+        /// This is async void like doConnect. A failed publish goes to the application log, not to
+        /// the publish log.
         /// </summary>
         private async void doPublish(string topic, int qos, string msg)
         {
-            // メッセージ作成
-            var applicationMessage = new MqttApplicationMessageBuilder()
-                .WithTopic(topic)
-                .WithPayload(msg)
-                .WithQualityOfServiceLevel(QoSLevel(qos))
-                .Build();
+            try
+            {
+                // メッセージ作成
+                var applicationMessage = new MqttApplicationMessageBuilder()
+                    .WithTopic(topic)
+                    .WithPayload(msg)
+                    .WithQualityOfServiceLevel(QoSLevel(qos))
+                    .Build();
 
-            // Publish
-            await Client .PublishAsync(applicationMessage);
+                // Publish
+                await Client .PublishAsync(applicationMessage);
 
-            // 配信ログ
-            AppMain.OnPublish(Broker, PortNum, topic, msg);
+                // 配信ログ
+                AppMain.OnPublish(Broker, PortNum, topic, msg);
+            }
+            catch (Exception e)
+            {
+                AppLog.Message("ERROR ; Not publish broker (" + Broker + " : " + PortNum + ")" + "\r\n");
+            }
         }
 
         // メッセージ受信時呼ばれる

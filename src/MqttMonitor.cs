@@ -128,6 +128,7 @@ namespace MqttMonitor
 
 				SetPublisherList();
 			}
+			d.Dispose();
 		}
 
 		private void menuAddSubscribe_Click(object sender, EventArgs e)
@@ -151,6 +152,7 @@ namespace MqttMonitor
 
 				SetSubscriberList();
 			}
+			d.Dispose();
 		}
 
 		private void menuSetting_Click(object sender, EventArgs e)
@@ -490,14 +492,14 @@ namespace MqttMonitor
 
 		/// <summary>
 		/// Called from the MQTT side, not the UI thread. Only the first entry matching broker
-		/// (case-insensitive), port and topic (case-insensitive) is updated. A duplicate entry with
+		/// (case-insensitive), port and topic (case-sensitive) is updated. A duplicate entry with
 		/// the same key never receives the message.
 		/// </summary>
 		public void OnPublish(String broker, int port, String topic, String msg)
 		{
 			int idx = 0;
 			foreach (var pub in MqttPorts.Publishers) {
-				if ((String.Compare(pub.Broker, broker, true) == 0) && (pub.PortNum == port) && (String.Compare(pub.Topic, topic, true) == 0)) {
+				if ((String.Compare(pub.Broker, broker, true) == 0) && (pub.PortNum == port) && (String.Compare(pub.Topic, topic, false) == 0)) {
 					// NUL chars are turned into spaces before the text reaches the text box. The
 					// raw msg, not tmp, is what gets saved to file in the subscribe path.
 					String tmp=msg.Replace('\0',' ');
@@ -542,7 +544,7 @@ namespace MqttMonitor
 		{
 			int idx = 0;
 			foreach (var sub in MqttPorts.Subscribers) {
-				if ((String.Compare(sub.Broker, broker, true) == 0) && (sub.PortNum == port) && (String.Compare(sub.Topic, topic, true) == 0)) {
+				if ((String.Compare(sub.Broker, broker, true) == 0) && (sub.PortNum == port) && (String.Compare(sub.Topic, topic, false) == 0)) {
 
 					String tmp=msg.Replace('\0',' ');
 					sub.SetMessage(tmp, false);

@@ -34,7 +34,7 @@ namespace MqttMonitor
             foreach (MqttPort port in port_list)
             {
                 // A port is added only when no client for its broker and port already subscribes
-                // to the same topic, compared case-insensitively.
+                // to the same topic, compared case-sensitively as MQTT topics are.
                 if (GetClient(port.Broker, port.PortNum, port.Topic) == null)
                 {
                     AddClient(port);
@@ -83,7 +83,7 @@ namespace MqttMonitor
 
                     foreach (string name in port.Topic)
                     {
-                        if (string.Compare(name, topic, true) == 0)
+                        if (string.Compare(name, topic, false) == 0)
                         {
                             return port;
                         }

@@ -33,8 +33,9 @@ namespace MqttMonitor.Tests
 		[Fact]
 		public void SendPublishesTheTypedTextAtTheEntrysQoS()
 		{
-			using (new Workspace())
+			using (var w = new Workspace())
 			using (var b = new Broker()) {
+				File.WriteAllText("mqttmonitor.xml", "<root><log_enabled>True</log_enabled><log_folder>" + w.Dir + "</log_folder></root>");
 				Ports(Entry("publishers", "127.0.0.1", b.Port, "p/out", "<qos>2</qos>"));
 				var m = Start();
 				Connect(m);
@@ -47,6 +48,23 @@ namespace MqttMonitor.Tests
 				Assert.Equal("2:hello", Broker.Output(sub));
 				Assert.True(WaitUntil(() => Do(() => Get<TextBox>(m, "msgPublish").Text) == "hello\r\n"));
 				Assert.Equal(new[] { "hello" }, Column(m, "listPublish", 4));
+				Assert.DoesNotContain("ERROR", File.ReadAllText("MqttMonitor.log"));
+			}
+		}
+
+		[Fact]
+		public void PublishWithoutABrokerIsLoggedAndConnectsAgain()
+		{
+			using (var w = new Workspace())
+			using (var b = new Broker("", false)) {
+				AppLog.Open(true, w.Dir);
+				var client = new MqttClientPort(null, true) { Broker = "127.0.0.1", PortNum = b.Port };
+				client.Start();
+				client.Publish("p", 0, "lost");
+				Assert.True(WaitUntil(() => File.Exists("MqttMonitor.log") && File.ReadAllText("MqttMonitor.log").Contains("Not connect broker")));
+				client.Terminate();
+				Assert.StartsWith("ERROR ; Not publish broker (127.0.0.1 : " + b.Port + ")", File.ReadAllText("MqttMonitor.log"));
+				AppLog.Open(false, null);
 			}
 		}
 
