@@ -314,11 +314,11 @@ namespace MqttMonitor
                 // entries as Topic, or the indexing throws.
                 for (int i = 0; i < Topic.Count(); i++)
                 {
-                    var subaru = new MQTTnet.MqttTopicFilter();
-                    subaru.Topic = Topic[i];
-                    subaru.QualityOfServiceLevel = QoSLevel(QoS[i]);
+                    var filter = new MQTTnet.MqttTopicFilter();
+                    filter.Topic = Topic[i];
+                    filter.QualityOfServiceLevel = QoSLevel(QoS[i]);
 
-                    list.Add(subaru);
+                    list.Add(filter);
                 }
                 msg.TopicFilters = list;
                 // This call is not awaited, so subscribe failures are not seen here, and the GUI

@@ -49,7 +49,7 @@ namespace MqttMonitor
 
                 // Publishers are cleared and rebuilt before subscribers; if the subscriber pass
                 // throws, the publisher list is already replaced.
-                LoadPubliserList(doc);
+                LoadPublisherList(doc);
                 LoadSubscriberList(doc);
             }
             catch (Exception e)
@@ -62,7 +62,7 @@ namespace MqttMonitor
         /// パブリッシャーリストの読み込み
         /// </summary>
         /// <param name="doc"></param>
-        private void LoadPubliserList(XmlDocument doc)
+        private void LoadPublisherList(XmlDocument doc)
         {
             // Clearing first means a reload replaces entries rather than appending duplicates.
             Publishers.Clear();
@@ -153,7 +153,7 @@ namespace MqttMonitor
 
                 doc.AppendChild(parent);
 
-                SavePubliserList(doc, parent);
+                SavePublisherList(doc, parent);
                 SaveSubscriberList(doc, parent);
 
                 // Credentials and certificate paths are written as plain element text alongside
@@ -171,11 +171,11 @@ namespace MqttMonitor
         /// </summary>
         /// <param name="doc"></param>
         /// <param name="parent"></param>
-        private void SavePubliserList(XmlDocument doc, XmlNode parent)
+        private void SavePublisherList(XmlDocument doc, XmlNode parent)
         {
             foreach (MqttPort port in Publishers)
             {
-                // The element name must stay "publishers" to be found again by LoadPubliserList's
+                // The element name must stay "publishers" to be found again by LoadPublisherList's
                 // path.
                 XmlElement child = doc.CreateElement("publishers");
 
