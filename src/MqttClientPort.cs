@@ -421,7 +421,7 @@ namespace MqttMonitor
                     .Build();
 
                 // Publish
-                await Client .PublishAsync(applicationMessage);
+                await Client.PublishAsync(applicationMessage);
 
                 // 配信ログ
                 AppMain.OnPublish(Broker, PortNum, topic, msg);

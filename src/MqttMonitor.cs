@@ -643,9 +643,8 @@ namespace MqttMonitor
 			sr.Read(buff_org, 0, LEN);
 			sr.Close();
 
-			byte[] buff_dest = buff_org.ToArray<byte>();
 			Encoding ascii = Encoding.GetEncoding("ascii");
-			message = ascii.GetString(buff_dest);
+			message = ascii.GetString(buff_org);
 
 			sendMessage.Text = message;
 

@@ -29,7 +29,6 @@ namespace MqttMonitor
         /// </summary>
         public MqttPortFile()
         {
-            ;
         }
 
         /// <summary>
