@@ -126,12 +126,9 @@ namespace MqttMonitor
 			return logFolder;
 		}
 
-		/// <summary>
-		/// "ja-JP", "en-US", or "" for any other stored value.
-		/// </summary>
 		public String GetLanguage()
 		{
-			return (("ja-JP".Equals(language)) || ("en-US".Equals(language))) ? language : "";
+			return language;
 		}
 
 		public void SetLogEnabled(bool enabled)
